@@ -13,7 +13,6 @@ using Saas.BillPushed.Domain;
 using Dapper;
 using Abp.Runtime.Session;
 using Abp;
-using Mirero.Saas.BillPushed.Domain;
 
 namespace Mirero.EntityFrameworkCore.Repositories.BillPushed
 {

@@ -4,7 +4,6 @@ using Mirero.Framework.WeixinBindDatas;
 using Mirero.Framework.WeixinBindDatas.Repositories;
 using Saas.Dapper.Repositories;
 using Abp.Dapper.Repositories;
-using Saas.Framework.Configuration;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;

@@ -8,8 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Abp.Authorization.Users;
 using DapperExtensions;
-using Saas.EntityFrameworkCore.Repositories;
-using DapperExtensions.Sql;
 using Mirero.Saas.Authorization.Users;
 
 namespace Mirero.UserManagement.Users.UserNotifications
