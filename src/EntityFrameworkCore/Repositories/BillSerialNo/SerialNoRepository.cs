@@ -21,14 +21,14 @@ namespace EntityFrameworkCore.Repositories.BillSerialNo
         { 
             get
             {
-                return "MGF_BillSerialEntity";
+                return "MGF_BillSerial";
             }
         }
         protected virtual string SerialNoCountTableName
         {
             get
             {
-                return "MGF_BillSerial";
+                return "MGF_BillSerialEntity";
             }
         }
 
