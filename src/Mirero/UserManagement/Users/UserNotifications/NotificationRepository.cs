@@ -39,7 +39,7 @@ namespace Mirero.UserManagement.Users.UserNotifications
         /// <returns></returns>
         public async Task< bool> CreateAsync(NotificationLogging entity)
         {
-            string sql = @"INSERT INTO `dbo`.`NotificationLogging`
+            string sql = @"INSERT INTO `NotificationLogging`
            (`TenantId`
            ,`UserId`
            ,`Content`
@@ -75,7 +75,7 @@ namespace Mirero.UserManagement.Users.UserNotifications
         public async Task< bool> DeleteAsync(int Id)
         {
             string sql = "DELETE FROM `NotificationLogging` WHERE Id = @Id";
-            if(await _sqlExecutor.ExecuteAsync(sql, Id) == 1)
+            if(await _sqlExecutor.ExecuteAsync(sql, new { Id }) == 1)
             {
                 return true;
             }
