@@ -30,11 +30,16 @@ namespace Mirero.Tests
         public IUnitOfWorkManager UnitOfWork => Resolve<IUnitOfWorkManager>();
 
         /// <summary>
-        /// Runs the tests' own setup SQL.
+        /// Runs the tests' own setup and check SQL.
         /// </summary>
         public void Sql(string sql, object param = null)
         {
             Resolve<ISqlExecutor>().Execute(sql, param);
+        }
+
+        public List<T> Query<T>(string sql, object param = null)
+        {
+            return Resolve<ISqlExecutor>().Query<T>(sql, param).ToList();
         }
 
         public void Dispose()

@@ -57,7 +57,9 @@ namespace Mirero.EntityFrameworkCore.Repositories.BillsForest
 
         public virtual async Task UpdateAsync(FlowLinkTarget entity)
         {
-            
+            // The object InsertAndGetIdAsync returned is already the stored FlowLinkForestEntity;
+            // any other target is wrapped as for the insert.
+            await _repository.UpdateAsync(entity as FlowLinkForestEntity ?? new FlowLinkForestEntity(entity));
         }
     }
 }
