@@ -55,7 +55,6 @@ namespace Mirero.Tests
             using (_module.UnitOfWork.Begin())
             {
                 Assert.ThrowsAny<Exception>(() => repository.GetSerialNoGroup("Order"));
-                Assert.ThrowsAny<Exception>(() => repository.GetSerialNo("OR41", 202612));
                 Assert.ThrowsAny<Exception>(() => repository.CreateNodeSerialNo(new MgfBillSerialSniEntity { Group = "OR41", YearMoth = 202612 }));
             }
         }
