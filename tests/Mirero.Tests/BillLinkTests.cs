@@ -114,12 +114,13 @@ namespace Mirero.Tests
             using (_module.UnitOfWork.Begin())
             {
                 var repository = _module.Resolve<IBillForestRepository>();
-                var target = await repository.InsertAndGetIdAsync(new FlowLinkTarget { LastBillId = "5", LastBillName = "TestTgt", BillFullRelation = "TestSrc:1>TestTgt:5" });
+                var target = await repository.InsertAndGetIdAsync(new FlowLinkTarget { LastBillId = "5", LastBillName = "TestTgt", BillFullRelation = "TestSrc:1>TestTgt(A):5" });
                 Assert.True(target.Id > 0);
                 Assert.Equal(target.Id, Assert.Single(await repository.GetTargetOfLastAsync("5", "TestTgt")).Id);
                 Assert.Contains(await repository.GetTargetRelationLinksAsync("TestSrc:1"), t => t.Id == target.Id);
-                Assert.Contains(await repository.GetTargetRelationLinksAsync("TestTgt:5"), t => t.Id == target.Id);
+                Assert.Contains(await repository.GetTargetRelationLinksAsync("TestTgt(A):5"), t => t.Id == target.Id);
                 Assert.DoesNotContain(await repository.GetTargetRelationLinksAsync("Src:1"), t => t.Id == target.Id);
+                Assert.DoesNotContain(await repository.GetTargetRelationLinksAsync("TestSrc:"), t => t.Id == target.Id);
 
                 target.LastBillId = "6";
                 await repository.UpdateAsync(target);

@@ -49,10 +49,9 @@ namespace Mirero.EntityFrameworkCore.Repositories.BillsForest
 
         public virtual async Task<List<FlowLinkTarget>> GetTargetRelationLinksAsync(string linkNode)
         {
-            // Matches linkNode at the start of BillFullRelation or right after a '>' separator.
-            // linkNode goes into the pattern unescaped, so any regex characters in it act as
-            // pattern syntax.
-            return (await _repository.GetAllListAsync(u => Regex.IsMatch(u.BillFullRelation, $"(^|>){linkNode}"))).ToList<FlowLinkTarget>();
+            // Matches linkNode as a whole node of BillFullRelation, between '>' separators or the
+            // ends. linkNode is escaped, so its characters match only themselves.
+            return (await _repository.GetAllListAsync(u => Regex.IsMatch(u.BillFullRelation, $"(^|>){Regex.Escape(linkNode)}(>|$)"))).ToList<FlowLinkTarget>();
         }
 
         public virtual async Task UpdateAsync(FlowLinkTarget entity)
