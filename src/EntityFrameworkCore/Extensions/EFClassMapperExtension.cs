@@ -6,7 +6,7 @@ using System.Reflection;
 namespace EntityFrameworkCore.Extensions
 {
     /// <summary>
-    /// Um mapper类扩展
+    /// ClassMapper类扩展
     /// </summary>
     public static class EFClassMapperExtension
     {
