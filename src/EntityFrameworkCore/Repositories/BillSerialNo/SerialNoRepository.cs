@@ -71,9 +71,7 @@ namespace EntityFrameworkCore.Repositories.BillSerialNo
         public virtual async Task<IBillSerialSni> InitSerialAsync(IBillSerialSni mgBillSerialEntities, int tenantId)
         {
             await CreateSerialNumber(mgBillSerialEntities, tenantId);
-            // YearMoth is cast to int because the lookup takes an int. A value outside the int
-            // range would overflow here.
-            return await GetSerialNumberAsync(mgBillSerialEntities.Group, (int)mgBillSerialEntities.YearMoth, tenantId);
+            return await GetSerialNumberAsync(mgBillSerialEntities.Group, mgBillSerialEntities.YearMoth, tenantId);
         }
 
         public virtual async Task CreateSerialNumber(IBillSerialSni serial, int tenantId)

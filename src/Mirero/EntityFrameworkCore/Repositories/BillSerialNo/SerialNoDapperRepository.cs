@@ -69,12 +69,12 @@ namespace Mirero.EntityFrameworkCore.Repositories.BillSerialNo
         /// <returns></returns>
         public IBillSerialSni GetSerialNo(string group, int yearMoth)
         {
-            var ids = new MgfBillSerialSniEntity
+            var parameters = new MgfBillSerialSniEntity
             {
                 Group = group,
                 YearMoth = yearMoth
             };
-            ((IMustHaveTenant)ids).TenantId = GetTenantId();
+            parameters.TenantId = GetTenantId();
             // FOR UPDATE locks the matching row until the surrounding transaction ends, so two
             // callers cannot read the same serial before UpNextSerialNo runs. Without an open
             // transaction the lock is released at once. Returns null when no row exists for the
@@ -82,7 +82,7 @@ namespace Mirero.EntityFrameworkCore.Repositories.BillSerialNo
             var sql = $"SELECT * FROM {_serialNoTableName} " +
                       $"WHERE `YearMoth` = @YearMoth and `Group` = @Group and `TenantId` = @TenantId " +
                       $"FOR UPDATE";
-            return _sqlExecutor.Query<MgfBillSerialSniEntity>(sql, ids).FirstOrDefault();
+            return _sqlExecutor.Query<MgfBillSerialSniEntity>(sql, parameters).FirstOrDefault();
         }
 
         /// <summary>
@@ -92,24 +92,24 @@ namespace Mirero.EntityFrameworkCore.Repositories.BillSerialNo
         /// <returns></returns>
         public IBillSerial GetSerialNoGroup(string billType)
         {
-            var ids = new MgfBillSerialEntity
+            var parameters = new MgfBillSerialEntity
             {
                 BillType = billType
             };
-            ((IMustHaveTenant)ids).TenantId = GetTenantId();
+            parameters.TenantId = GetTenantId();
             var sql = "SELECT * FROM " + _serialGroupTableName + " WHERE `BillType` = @BillType and `TenantId` = @TenantId";
-            return _sqlExecutor.Query<MgfBillSerialEntity>(sql, ids).FirstOrDefault();
+            return _sqlExecutor.Query<MgfBillSerialEntity>(sql, parameters).FirstOrDefault();
         }
 
         public IBillSerial GetSerialNoGroupByCode(string code)
         {
-            var ids = new MgfBillSerialEntity
+            var parameters = new MgfBillSerialEntity
             {
                 Code = code
             };
-            ((IMustHaveTenant)ids).TenantId = GetTenantId();
+            parameters.TenantId = GetTenantId();
             var sql = "SELECT * FROM " + _serialGroupTableName + " WHERE `Code` = @Code AND `TenantId` = @TenantId";
-            return _sqlExecutor.Query<MgfBillSerialEntity>(sql, ids).FirstOrDefault();
+            return _sqlExecutor.Query<MgfBillSerialEntity>(sql, parameters).FirstOrDefault();
         }
 
         /// <summary>
