@@ -225,7 +225,7 @@ AND ContentType = @ContentType";
       ,`LastModificationTime` = @LastModificationTime
       ,`LastModifierUserId` = @LastModifierUserId
  WHERE Id = @Id";
-            var par = await _sqlExecutor.ExecuteAsync(sql, new
+            var affectedRows = await _sqlExecutor.ExecuteAsync(sql, new
             {
                 Id = entity.Id,
                 TenantId = entity.TenantId,
@@ -241,7 +241,7 @@ AND ContentType = @ContentType";
             });
             
             // True only when exactly one row was updated. An unknown Id gives false.
-            return par == 1 ? true : false;
+            return affectedRows == 1;
         }
     }
 }
