@@ -76,7 +76,7 @@ namespace Mirero.Saas.EntityFrameworkCore.Seed.Host
 
             //Admin user for host
 
-            var adminUserForHost = _context.Users.IgnoreQueryFilters().FirstOrDefault(u => u.TenantId == null && u.UserName == Authorization.Users.User.AdminUserName);
+            var adminUserForHost = _context.Users.IgnoreQueryFilters().FirstOrDefault(u => u.TenantId == null && u.UserName == User.AdminUserName);
             // The role's permissions are topped up on every run, but an existing admin user is
             // left as it is, password included.
             if (adminUserForHost == null)
@@ -105,8 +105,6 @@ namespace Mirero.Saas.EntityFrameworkCore.Seed.Host
 
                 //Assign Admin role to admin user
                 _context.UserRoles.Add(new UserRole(null, adminUserForHost.Id, adminRoleForHost.Id));
-                _context.SaveChanges();
-
                 _context.SaveChanges();
             }
         }
